@@ -64,7 +64,7 @@ namespace eldaria.web.Tests
             throw new Exception("the site did not start");
         }
 
-        private static int FreePort()
+        public static int FreePort()
         {
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
