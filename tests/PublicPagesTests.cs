@@ -55,15 +55,6 @@ namespace eldaria.web.Tests
         }
 
         [Fact]
-        public void UnknownCatalogIsNotFound()
-        {
-            Assert.Contains("页面不存在", m_client.Get("catalog.aspx?id=99"));
-            Assert.Equal(404, m_client.Status);
-            Assert.Contains("页面不存在", m_client.Get("catalog.aspx?cata=nosuch"));
-            Assert.Equal(404, m_client.Status);
-        }
-
-        [Fact]
         public void ItemPageShowsItemAndCountsItsView()
         {
             Assert.DoesNotContain("<a href=\"item.aspx?id=1\" target=\"_blank\">新闻1</a>", m_client.Get("catalog.aspx?id=1"));
@@ -78,12 +69,14 @@ namespace eldaria.web.Tests
             Assert.Contains("<h2>热点</h2>\n        <ul>\n            \n                    <li><a href=\"item.aspx?id=1\" target=\"_blank\">新闻1</a>", html.Replace("\r", ""));
         }
 
-        [Fact]
-        public void MissingOrUnknownItemIsNotFound()
+        [Theory]
+        [InlineData("catalog.aspx?id=99")]
+        [InlineData("catalog.aspx?cata=nosuch")]
+        [InlineData("item.aspx")]
+        [InlineData("item.aspx?id=9999")]
+        public void UnknownCatalogOrItemIsNotFound(string path)
         {
-            Assert.Contains("页面不存在", m_client.Get("item.aspx"));
-            Assert.Equal(404, m_client.Status);
-            Assert.Contains("页面不存在", m_client.Get("item.aspx?id=9999"));
+            Assert.Contains("页面不存在", m_client.Get(path));
             Assert.Equal(404, m_client.Status);
         }
 

@@ -75,23 +75,22 @@ namespace eldaria.web.Tests
 
         public void Exec(string sql)
         {
-            using (SqliteConnection conn = new SqliteConnection("Data Source=" + Path.Combine(Root, "App_Data", "eldaria.db")))
-            {
-                conn.Open();
-                SqliteCommand cmd = conn.CreateCommand();
-                cmd.CommandText = sql;
-                cmd.ExecuteNonQuery();
-            }
+            Run(sql, cmd => cmd.ExecuteNonQuery());
         }
 
         public string Scalar(string sql)
+        {
+            return Convert.ToString(Run(sql, cmd => cmd.ExecuteScalar()));
+        }
+
+        private T Run<T>(string sql, Func<SqliteCommand, T> run)
         {
             using (SqliteConnection conn = new SqliteConnection("Data Source=" + Path.Combine(Root, "App_Data", "eldaria.db")))
             {
                 conn.Open();
                 SqliteCommand cmd = conn.CreateCommand();
                 cmd.CommandText = sql;
-                return Convert.ToString(cmd.ExecuteScalar());
+                return run(cmd);
             }
         }
 
