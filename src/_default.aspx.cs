@@ -79,7 +79,7 @@ namespace eldaria.web
                     nId = int.Parse(dtList.Rows[i]["i_id"].ToString());
                     string strSlug = dtList.Rows[i]["i_slug"].ToString();
                     string strTitle = webhelper.ToSafeHtml(dtList.Rows[i]["i_title"].ToString());
-                    string strSum = dtList.Rows[i]["i_summary"].ToString();
+                    string strSum = webhelper.CleanHtml(dtList.Rows[i]["i_summary"].ToString());
                     sbList.Append("<li><h3><a href=\"" + settinghelper.GetLink(3, nId, strSlug) + "\" target=\"_blank\" title=\"" + strTitle + "\">" + strTitle + "</a></h3>");
                     sbList.Append("<div class=\"idate\">" + dtList.Rows[i]["i_date"].ToString() + "</div>");
                     sbList.Append("<p>" + strSum + "</p></li>");

@@ -17,7 +17,7 @@
                     <li>
                         <h3><a href="<%# GetItemLink(Eval("i_id").ToString(), Eval("i_slug").ToString()) %>" target="_blank"><%# ToSafeHtml(Eval("i_title").ToString()) %></a></h3>
                         <div class="idate"><%# Eval("i_date") %></div>
-                        <p><%# Eval("i_summary") %></p>
+                        <p><%# eldaria.web.webhelper.CleanHtml(Eval("i_summary").ToString()) %></p>
                     </li>
                 </ItemTemplate>
             </asp:Repeater>

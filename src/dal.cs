@@ -299,10 +299,10 @@ namespace eldaria.web
         {
             string sql = "";
             string strSlug = PinYin.GetChineseSpell(strTitle);
+            //根据来源得到分类
+            int nCataId = dbhelper.RunInt("select s_catalog_id from eldaria_source where s_id=" + nSourceId);
             if (nId == 0)//新增
             {
-                //根据来源得到分类
-                int nCataId = dbhelper.RunInt("select s_catalog_id from eldaria_source where s_id=" + nSourceId);
                 //检查是否已经保存过改Item
                 int nId2 = dbhelper.RunInt("select i_id from eldaria_item where i_url='" + SafeSql(strUrl) + "'");
                 if (nId2 == 0)
@@ -317,7 +317,7 @@ namespace eldaria.web
             else//修改
             {
                 sql = "update eldaria_item set i_source_id=" + nSourceId + ", i_title='" + SafeSql(strTitle) + "', i_summary='" + SafeSql(strSummary)
-                    + "', i_slug='" + SafeSql(strSlug) + "', i_url='" + SafeSql(strUrl) + "' where i_id=" + nId;
+                    + "', i_slug='" + SafeSql(strSlug) + "', i_url='" + SafeSql(strUrl) + "', i_catalog_id=" + nCataId + " where i_id=" + nId;
 
                 dbhelper.RunNonQuery(sql);
             }

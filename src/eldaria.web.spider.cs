@@ -35,54 +35,57 @@ namespace eldaria.web
                 return;
 
             m_bIsDoing = true;
-
-            //httpContext.Current会失效，在另外一个线程里，需要保存一个httpContext.Current
-            HttpContext ctx = null;
-            if (HttpContext.Current != null)
-                ctx = HttpContext.Current;
-            else
-                ctx = context;
-
-            if (ctx == null)
-                return;
-
-            DataTable dt = dal.GetSource(context);
-            if (dt != null)
+            try
             {
-                int nHttpState = 0;
-                for (int i = 0; i < dt.Rows.Count; i++)
+                //httpContext.Current会失效，在另外一个线程里，需要保存一个httpContext.Current
+                HttpContext ctx = null;
+                if (HttpContext.Current != null)
+                    ctx = HttpContext.Current;
+                else
+                    ctx = context;
+
+                if (ctx == null)
+                    return;
+
+                DataTable dt = dal.GetSource(context);
+                if (dt != null)
                 {
-                    int nSourceId = int.Parse(dt.Rows[i]["s_id"].ToString());
-                    string strUrl = dt.Rows[i]["s_url"].ToString();
-
-                    //获取这个链接地址的Xml
-                    string strXml = m_request.GetPage(strUrl, "", ref nHttpState);
-                    if (nHttpState == 200)
+                    int nHttpState = 0;
+                    for (int i = 0; i < dt.Rows.Count; i++)
                     {
-                        //分析Xml,暂时只支持RSS
-                        ParseRssXml(nSourceId, strXml);
-                        dal.UpdateSourceState(nSourceId, true);
-                    }
-                    else
-                    {
-                        dal.UpdateSourceState(nSourceId, false);
-                    }
+                        int nSourceId = int.Parse(dt.Rows[i]["s_id"].ToString());
+                        string strUrl = dt.Rows[i]["s_url"].ToString();
 
-                    if (settinghelper.IsUseRobot())
-                        break;
+                        //获取这个链接地址的Xml
+                        string strXml = m_request.GetPage(strUrl, "", ref nHttpState);
+                        if (nHttpState == 200)
+                        {
+                            //分析Xml,暂时只支持RSS
+                            dal.UpdateSourceState(nSourceId, ParseRssXml(nSourceId, strXml));
+                        }
+                        else
+                        {
+                            dal.UpdateSourceState(nSourceId, false);
+                        }
 
+                        if (settinghelper.IsUseRobot())
+                            break;
+
+                    }
                 }
             }
-
-            m_bIsDoing = false;
+            finally
+            {
+                m_bIsDoing = false;
+            }
         }
 
         /// <summary>
         /// 分析RSS XML
         /// </summary>
         /// <param name="strXml"></param>
-        /// <returns></returns>
-        protected void ParseRssXml(int nSourceId, string strXml)
+        /// <returns>是否分析成功</returns>
+        protected bool ParseRssXml(int nSourceId, string strXml)
         {
             try
             {
@@ -121,7 +124,8 @@ namespace eldaria.web
                         XmlNode dNode = xn.SelectSingleNode("description");//描述
                         XmlNode lNode = xn.SelectSingleNode("link");//文章链接
 
-                        if (dNode.InnerText.Length != 0
+                        if (tNode != null && dNode != null && lNode != null
+                            && dNode.InnerText.Length != 0
                             && lNode.InnerText.Length != 0
                             && tNode.InnerText.Length != 0)
                         {
@@ -135,16 +139,18 @@ namespace eldaria.web
                                 if (strLink.IndexOf("target=") == -1)
                                 {
                                     string strNewLink = strLink + " target=\"_blank\"";
-                                    strDesc = strDesc.Replace(strLink, strNewLink);
+                                    strDesc = strDesc.Replace(strLink + ">", strNewLink + ">");
                                 }
                             }
                             dal.UpdateItem(0, tNode.InnerText, strDesc, lNode.InnerText, nSourceId);
                         }
                     }
                 }
+                return true;
             }
             catch
             {
+                return false;
             }
         }
     }

@@ -46,7 +46,7 @@ namespace eldaria.web
                 ltDate.Text = strDate + "&nbsp;&nbsp;分类 ：<a href=\""
                     + settinghelper.GetLink(1, int.Parse(drCata["c_id"].ToString()), drCata["c_slug"].ToString()) + "\" title=\""
                     + drCata["c_name"].ToString() + "\">" + drCata["c_name"].ToString() + "</a> (来自 ：" + strSource + ")";
-                ltSummary.Text = strSumm + "(<a href=\"" + strUrl + "\" title=\""
+                ltSummary.Text = webhelper.CleanHtml(strSumm) + "(<a href=\"" + webhelper.ToSafeHtml(strUrl) + "\" title=\""
                     + ltTitle.Text + "\" target=\"_blank\">查看原文</a>)";
                 ltPos.Text = "<a href=\"" + settinghelper.GetLink(1, int.Parse(drCata["c_id"].ToString()), drCata["c_slug"].ToString()) + "\" title=\""
                     + drCata["c_name"].ToString() + "\">" + drCata["c_name"].ToString() + "</a>";

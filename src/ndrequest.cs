@@ -23,6 +23,7 @@ namespace eldaria.web
         public string GetPage(string strUrl,string strReferer,ref int nStateCode)
         {
             string strResult = "";
+            HttpWebResponse objResp = null;
             try
             {
                 HttpWebRequest objRequest = (HttpWebRequest)WebRequest.Create(strUrl);
@@ -38,7 +39,7 @@ namespace eldaria.web
                 {
                     objRequest.CookieContainer.Add(m_ccList);
                 }
-                HttpWebResponse objResp = (HttpWebResponse)objRequest.GetResponse();
+                objResp = (HttpWebResponse)objRequest.GetResponse();
                 if (objResp != null)
                 {
                     if (objResp.CharacterSet != "")
@@ -82,6 +83,11 @@ namespace eldaria.web
             catch
             {
                 nStateCode = 404;
+            }
+            finally
+            {
+                if (objResp != null)
+                    objResp.Close();
             }
             return strResult;
         }

@@ -68,7 +68,7 @@ namespace eldaria.web
                 string strCfgInfo = File.ReadAllText(strCfgSrc);
                 if (strCfgInfo.Length > 0)
                 {
-                    string[] arrCfg = strCfgInfo.Split('\n');
+                    string[] arrCfg = strCfgInfo.TrimEnd('\r', '\n').Split('\n');
                     if (arrCfg.Length == 5)
                     {
                         string strDbType, strServer, strDb, strUID, strPWD;
@@ -214,7 +214,7 @@ namespace eldaria.web
             if (hc.Application[APP_CFG_HASHTABLE] != null)
             {
                 Hashtable ht = (Hashtable)hc.Application[APP_CFG_HASHTABLE];
-                return ht[strKey].ToString();
+                return Convert.ToString(ht[strKey]);
             }
             return "";
         }

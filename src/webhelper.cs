@@ -3,11 +3,14 @@ using System.Web;
 using System.Web.Security;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
+using Ganss.Xss;
 
 namespace eldaria.web
 {
     public class webhelper
     {
+        private static readonly HtmlSanitizer m_sanitizer = new HtmlSanitizer();
+
         public static string GetRequest(string strName,string strDefault)
         {
             if (HttpContext.Current.Request.QueryString[strName] != null)
@@ -23,13 +26,14 @@ namespace eldaria.web
 
         public static int GetRequest(string strName, int nDefault)
         {
+            int nValue;
             if (HttpContext.Current.Request.QueryString[strName] != null && HttpContext.Current.Request.QueryString[strName].ToString() != "")
             {
-                return int.Parse(HttpContext.Current.Request.QueryString[strName].ToString());
+                return int.TryParse(HttpContext.Current.Request.QueryString[strName].ToString(), out nValue) ? nValue : nDefault;
             }
             else if (HttpContext.Current.Request.Form[strName] != null && HttpContext.Current.Request.Form[strName].ToString() !="")
             {
-                return int.Parse(HttpContext.Current.Request.Form[strName].ToString());
+                return int.TryParse(HttpContext.Current.Request.Form[strName].ToString(), out nValue) ? nValue : nDefault;
             }
             return nDefault;
         }
@@ -55,7 +59,7 @@ namespace eldaria.web
                     {
                         ++nCurLen;
                     }
-                    if (nCurLen >= nLen)
+                    if (nCurLen > nLen)
                     {
                         strPad = "...";
                         break;
@@ -148,6 +152,14 @@ namespace eldaria.web
             strIn = strIn.Replace("\"", "&#34;");
             strIn = strIn.Replace("'", "&#39;");
             return strIn;
+        }
+
+        /// <summary>
+        /// 抓取的摘要保留安全的HTML，去掉脚本
+        /// </summary>
+        public static string CleanHtml(string strIn)
+        {
+            return m_sanitizer.Sanitize(strIn);
         }
     }
 }

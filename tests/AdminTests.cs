@@ -49,6 +49,19 @@ namespace eldaria.web.Tests
             Assert.DoesNotContain("ctl00$cpAdmin$txtName", client.Get("admin/catalog.aspx"));
         }
 
+        [Fact]
+        public void DeletesNeedLogin()
+        {
+            const string COUNTS = "select (select count(*) from eldaria_catalog) || '|' || (select count(*) from eldaria_source) || '|' || count(*) from eldaria_item";
+            string strBefore = m_site.Scalar(COUNTS);
+            Client client = new Client(m_site);
+            client.Get("admin/catalog.aspx?o=del&id=1");
+            client.Get("admin/rss.aspx?o=del&id=1");
+            client.Get("admin/list.aspx?del=3");
+            client.Get("admin/list.aspx?clear=0");
+            Assert.Equal(strBefore, m_site.Scalar(COUNTS));
+        }
+
         private void SaveCatalog(string path, string strName, string strSlug)
         {
             m_client.PostBack(path, "ctl00$cpAdmin$txtName", strName, "ctl00$cpAdmin$txtSlug", strSlug,

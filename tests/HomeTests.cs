@@ -10,8 +10,10 @@ namespace eldaria.web.Tests
         {
             using (Site site = new Site(@"
                 insert into eldaria_catalog (c_name, c_slug, c_index, c_desc) values ('体育', 'ty', 0, '');
-                insert into eldaria_item (i_catalog_id, i_source_id, i_title, i_summary, i_slug, i_url) values (1, 0, '比赛结果', '<b>三比一</b>', 'bsjg', 'http://a/1');").Start())
+                insert into eldaria_item (i_catalog_id, i_source_id, i_title, i_summary, i_slug, i_url) values (1, 0, '比赛结果', '<b>三比一</b><script src=""http://widgets.example/w.js""></script>', 'bsjg', 'http://a/1');"))
             {
+                File.AppendAllText(Path.Combine(site.Root, "db.config"), "\n");
+                site.Start();
                 Client client = new Client(site);
                 string html = client.Get("");
                 Assert.Equal(200, client.Status);

@@ -9,6 +9,7 @@ namespace eldaria.web.Tests
     public class SpiderTests
     {
         private const string FEED = "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<rss version=\"2.0\"><channel><title>feed</title>"
+            + "<item><title>无摘要</title><link>http://feed.test/0</link></item>"
             + "<item><title>中文标题</title><link>http://feed.test/1</link><description>第一条摘要</description></item>"
             + "<item><title>With link</title><link>http://feed.test/2</link><description>see &lt;a href=\"http://feed.test/x\"&gt;this&lt;/a&gt;</description></item>"
             + "</channel></rss>";

@@ -17,7 +17,7 @@ namespace eldaria.web.admin
         {
             m_nId = webhelper.GetRequest("id", 0);
             string strOpt = webhelper.GetRequest("o", "");
-            if (strOpt == "del" && m_nId != 0)
+            if (strOpt == "del" && m_nId != 0 && adminhelper.IsLogin())
             {
                 dal.DelCatalog(m_nId);
                 Response.Redirect("catalog.aspx");
@@ -54,7 +54,7 @@ namespace eldaria.web.admin
 
                 int nIndex = 0;
                 if (txtIndex.Text != "")
-                    nIndex = int.Parse(txtIndex.Text);
+                    int.TryParse(txtIndex.Text, out nIndex);
                 
                 dal.UpdateCatalog(m_nId, txtName.Text, strSlug, nIndex, txtDesc.Text);
                 Response.Redirect("catalog.aspx");

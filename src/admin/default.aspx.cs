@@ -43,9 +43,10 @@ namespace eldaria.web.admin
 
             //update interval
             int nInterval = 3600000;//默认：3600000 每60分钟获取一次
-            if (txtInterval.Text.Length != 0)
+            int nMinutes;
+            if (txtInterval.Text.Length != 0 && int.TryParse(txtInterval.Text, out nMinutes))
             {
-                nInterval = int.Parse(txtInterval.Text) * 60 * 1000;
+                nInterval = nMinutes * 60 * 1000;
             }
             settinghelper.UpdateInterval(nInterval.ToString());
 

@@ -18,7 +18,7 @@ namespace eldaria.web.admin
         protected void Page_Load(object sender, EventArgs e)
         {
             string strClear = webhelper.GetRequest("clear", "");
-            if (strClear.Length > 0)
+            if (strClear.Length > 0 && adminhelper.IsLogin())
             {
                 int nIn = int.Parse(strClear);
                 dal.ClearItem(nIn);
@@ -26,7 +26,7 @@ namespace eldaria.web.admin
             }
 
             string strDel = webhelper.GetRequest("del", "");
-            if (strDel.Length > 0)
+            if (strDel.Length > 0 && adminhelper.IsLogin())
             {
                 string[] strids = strDel.Split(',');
 

@@ -18,7 +18,7 @@ namespace eldaria.web.admin
         {
             m_nId = webhelper.GetRequest("id", 0);
             string strOpt = webhelper.GetRequest("o", "");
-            if (strOpt == "del" && m_nId != 0)
+            if (strOpt == "del" && m_nId != 0 && adminhelper.IsLogin())
             {
                 dal.DelSource(m_nId);
                 Response.Redirect("rss.aspx");
@@ -53,7 +53,7 @@ namespace eldaria.web.admin
                     }
                 }
             }
-            else
+            else if (ddCatalog.SelectedIndex != -1)
                 m_nCataId = int.Parse(ddCatalog.Items[ddCatalog.SelectedIndex].Value);
 
             rptList.DataSource = dal.GetSource(null);
