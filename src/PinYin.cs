@@ -22,12 +22,11 @@ namespace eldaria.web
         /// <returns>单个大写字母</returns>
         private static string getSpell(string cnChar)
         {
-            System.Text.Encoding tt = System.Text.Encoding.Default;
-            byte[] arrCN = tt.GetBytes(cnChar);
+            byte[] arrCN = Encoding.Default.GetBytes(cnChar);
             if (arrCN.Length > 1)
             {
-                int area = (short)arrCN[0];
-                int pos = (short)arrCN[1];
+                int area = arrCN[0];
+                int pos = arrCN[1];
                 int code = (area << 8) + pos;
                 int[] areacode = { 45217, 45253, 45761, 46318, 46826, 47010, 47297, 47614, 48119, 48119, 49062, 49324, 49896, 50371, 50614, 50622, 50906, 51387, 51446, 52218, 52698, 52698, 52698, 52980, 53689, 54481 };
                 for (int i = 0; i < 26; i++)
@@ -39,17 +38,16 @@ namespace eldaria.web
                     }
                     if (areacode[i] <= code && code < max)
                     {
-                        System.Text.Encoding vt = System.Text.Encoding.Default;
                         byte[] bb = new byte[1];
                         bb[0] = (byte)(97 + i);
-                        return vt.GetString(bb);
+                        return Encoding.Default.GetString(bb);
                     }
                 }
                 return "";
             }
             else if (arrCN.Length == 1)
             {
-                int asc = (int)arrCN[0];
+                int asc = arrCN[0];
                 if ((asc >= 65 && asc <= 90) || (asc >= 97 && asc <= 122) || (asc >= 48 && asc <= 57))
                 {
                     return cnChar;

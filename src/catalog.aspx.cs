@@ -57,7 +57,7 @@ namespace eldaria.web
             int nCount = dal.GetItemCount(nId);
             wcPageNav.Count = nCount;
             wcPageNav.CurPage = nPage;
-            wcPageNav.UrlTemplate = settinghelper.GetLink((int)settinghelper.UR_TYPE_CATALOG_PAGE, nId, strSlug);
+            wcPageNav.UrlTemplate = settinghelper.GetLink(settinghelper.UR_TYPE_CATALOG_PAGE, nId, strSlug);
             wcPageNav.PageSize = PAGE_SIZE;
 
             ltPos.Text = dr["c_name"].ToString();
@@ -75,7 +75,7 @@ namespace eldaria.web
 
         public string GetItemLink(string strId,string strSlug)
         {
-            return settinghelper.GetLink((int)settinghelper.UR_TYPE_ITEM, int.Parse(strId), strSlug);
+            return settinghelper.GetLink(settinghelper.UR_TYPE_ITEM, int.Parse(strId), strSlug);
         }
 
         public string CATA_NAME = "";
@@ -92,7 +92,7 @@ namespace eldaria.web
         }
         public string GetHome()
         {
-            return settinghelper.GetLink((int)settinghelper.UR_TYPE_DEFAULT, 0, "");
+            return settinghelper.GetLink(settinghelper.UR_TYPE_DEFAULT, 0, "");
         }
     }
 }

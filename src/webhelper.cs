@@ -50,7 +50,7 @@ namespace eldaria.web
                 for (int i = 0; i < strIn.Length; i++)
                 {
                     chOrg = strIn[i];
-                    nChOrg = (int)chOrg;
+                    nChOrg = chOrg;
                     if (nChOrg > 255 || nChOrg < 0)
                     {
                         nCurLen = nCurLen + 2;
