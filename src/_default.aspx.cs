@@ -49,12 +49,12 @@ namespace eldaria.web
         }
         public string GetLink(string strId, string strSlug)
         {
-            return settinghelper.GetLink(1, int.Parse(strId), strSlug);
+            return settinghelper.GetLink(settinghelper.UR_TYPE_CATALOG, int.Parse(strId), strSlug);
         }
 
         public string GetItemLink(string strId, string strSlug)
         {
-            return settinghelper.GetLink(3, int.Parse(strId), strSlug);
+            return settinghelper.GetLink(settinghelper.UR_TYPE_ITEM, int.Parse(strId), strSlug);
         }
 
         public string ToSafeHtml(string strIn)
@@ -80,7 +80,7 @@ namespace eldaria.web
                     string strSlug = dtList.Rows[i]["i_slug"].ToString();
                     string strTitle = webhelper.ToSafeHtml(dtList.Rows[i]["i_title"].ToString());
                     string strSum = webhelper.CleanHtml(dtList.Rows[i]["i_summary"].ToString());
-                    sbList.Append("<li><h3><a href=\"" + settinghelper.GetLink(3, nId, strSlug) + "\" target=\"_blank\" title=\"" + strTitle + "\">" + strTitle + "</a></h3>");
+                    sbList.Append("<li><h3><a href=\"" + settinghelper.GetLink(settinghelper.UR_TYPE_ITEM, nId, strSlug) + "\" target=\"_blank\" title=\"" + strTitle + "\">" + strTitle + "</a></h3>");
                     sbList.Append("<div class=\"idate\">" + dtList.Rows[i]["i_date"].ToString() + "</div>");
                     sbList.Append("<p>" + strSum + "</p></li>");
                 }

@@ -258,14 +258,14 @@ namespace eldaria.web
             string sql = "";
             if (bSucc)
             {
-                if (settinghelper.GetDbType() == 0)
+                if (settinghelper.GetDbType() == settinghelper.DB_TYPE_ACCESS)
                     sql = "update eldaria_source set s_last_update=#" + System.DateTime.Now.ToString() + "# where s_id=" + nId;
                 else
                     sql = "update eldaria_source set s_last_update='" + System.DateTime.Now.ToString() + "' where s_id=" + nId;
             }
             else
             {
-                if (settinghelper.GetDbType() == 0)
+                if (settinghelper.GetDbType() == settinghelper.DB_TYPE_ACCESS)
                     sql = "update eldaria_source set s_last_get_error=#" + System.DateTime.Now.ToString() + "#, s_err_count=s_err_count+1 where s_id=" + nId;
                 else
                     sql = "update eldaria_source set s_last_get_error='" + System.DateTime.Now.ToString() + "', s_err_count=s_err_count+1 where s_id=" + nId;

@@ -40,7 +40,7 @@ namespace eldaria.web
                 cmd.CommandType = CommandType.Text;
                 cmd.CommandText = strSql;
                 dt = new DataTable();
-                if (m_nDbType == 0)
+                if (m_nDbType == settinghelper.DB_TYPE_ACCESS)
                 {
                     OleDbDataAdapter oda = new OleDbDataAdapter();
                     oda.SelectCommand = (OleDbCommand)cmd;
@@ -109,7 +109,7 @@ namespace eldaria.web
         private static IDbConnection GetDbConnection()
         {
             IDbConnection conn;                    
-            if (m_nDbType == 0)
+            if (m_nDbType == settinghelper.DB_TYPE_ACCESS)
             {
                 conn = new OleDbConnection(m_strConnString);
             }

@@ -44,11 +44,11 @@ namespace eldaria.web
 
                 ltTitle.Text = webhelper.ToSafeHtml(strTitle);
                 ltDate.Text = strDate + "&nbsp;&nbsp;分类 ：<a href=\""
-                    + settinghelper.GetLink(1, int.Parse(drCata["c_id"].ToString()), drCata["c_slug"].ToString()) + "\" title=\""
+                    + settinghelper.GetLink(settinghelper.UR_TYPE_CATALOG, int.Parse(drCata["c_id"].ToString()), drCata["c_slug"].ToString()) + "\" title=\""
                     + drCata["c_name"].ToString() + "\">" + drCata["c_name"].ToString() + "</a> (来自 ：" + strSource + ")";
                 ltSummary.Text = webhelper.CleanHtml(strSumm) + "(<a href=\"" + webhelper.ToSafeHtml(strUrl) + "\" title=\""
                     + ltTitle.Text + "\" target=\"_blank\">查看原文</a>)";
-                ltPos.Text = "<a href=\"" + settinghelper.GetLink(1, int.Parse(drCata["c_id"].ToString()), drCata["c_slug"].ToString()) + "\" title=\""
+                ltPos.Text = "<a href=\"" + settinghelper.GetLink(settinghelper.UR_TYPE_CATALOG, int.Parse(drCata["c_id"].ToString()), drCata["c_slug"].ToString()) + "\" title=\""
                     + drCata["c_name"].ToString() + "\">" + drCata["c_name"].ToString() + "</a>";
 
                 wcHeader.CatalogId = nCataId;
@@ -72,17 +72,17 @@ namespace eldaria.web
 
         public string GetLink(string strId, string strSlug)
         {
-            return settinghelper.GetLink(1, int.Parse(strId), strSlug);
+            return settinghelper.GetLink(settinghelper.UR_TYPE_CATALOG, int.Parse(strId), strSlug);
         }
 
         public string GetItemLink(string strId, string strSlug)
         {
-            return settinghelper.GetLink(3, int.Parse(strId), strSlug);
+            return settinghelper.GetLink(settinghelper.UR_TYPE_ITEM, int.Parse(strId), strSlug);
         }
 
         public string GetHome()
         {
-            return settinghelper.GetLink(4, 0, "");
+            return settinghelper.GetLink(settinghelper.UR_TYPE_DEFAULT, 0, "");
         }
 
         public string ToSafeHtml(string strIn)

@@ -35,12 +35,12 @@ namespace eldaria.web.wc
 
         public string GetLink(string strId, string strSlug)
         {
-            return settinghelper.GetLink(1, int.Parse(strId), strSlug);
+            return settinghelper.GetLink(settinghelper.UR_TYPE_CATALOG, int.Parse(strId), strSlug);
         }
 
         public string GetHome()
         {
-            return settinghelper.GetLink(4, 0, "");
+            return settinghelper.GetLink(settinghelper.UR_TYPE_DEFAULT, 0, "");
         }
     }
 }
