@@ -7,12 +7,12 @@ namespace eldaria.web
         public static string GetChineseSpell(string strText)
         {
             int n = strText.Length;
-            string myStr = "";
+            string strSpell = "";
             for (int i = 0; i < n; i++)
             {
-                myStr += getSpell(strText.Substring(i, 1));
+                strSpell += getSpell(strText.Substring(i, 1));
             }
-            return myStr;
+            return strSpell;
         }
 
         /// <summary>

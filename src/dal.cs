@@ -407,13 +407,13 @@ namespace eldaria.web
         /// <summary>
         /// 获取热点消息
         /// </summary>
-        /// <param name="nSouceId"></param>
+        /// <param name="nSourceId"></param>
         /// <returns></returns>
-        public static DataTable GetHotSourceItems(int nSouceId, int nCount)
+        public static DataTable GetHotSourceItems(int nSourceId, int nCount)
         {
             string sql = "select top " + nCount + " i_id, i_slug, i_title from eldaria_item ";
-            if (nSouceId != 0)
-                sql += " where i_source_id=" + nSouceId;
+            if (nSourceId != 0)
+                sql += " where i_source_id=" + nSourceId;
 
             sql += " order by i_view_count desc, i_id desc";
 

@@ -132,10 +132,10 @@ namespace eldaria.web
                             //给link加target=_blank
                             string strDesc = dNode.InnerText;
                             reg = new Regex("<a[^>]+");
-                            MatchCollection mathList = reg.Matches(strDesc);
-                            for (int i = 0; i < mathList.Count; i++)
+                            MatchCollection matchList = reg.Matches(strDesc);
+                            for (int i = 0; i < matchList.Count; i++)
                             {
-                                string strLink = mathList[i].Groups[0].Value;
+                                string strLink = matchList[i].Groups[0].Value;
                                 if (strLink.IndexOf("target=") == -1)
                                 {
                                     string strNewLink = strLink + " target=\"_blank\"";
